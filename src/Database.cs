@@ -1,0 +1,14 @@
+using System.Data.SqlClient;
+
+namespace DopravaBaliky
+{
+    /// <summary>
+    /// Has no members, and constructing it does nothing.
+    /// </summary>
+    class Database
+    {
+        public Database()
+        {
+        }
+    }
+}
