@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Data;
 using System.Data.Common;
-using Microsoft.WindowsCE.Forms;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,9 +126,9 @@ namespace DopravaBaliky
             string filePath = Path.Combine(
                 Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase),
                 "CYBEREL.config");
-            // CodeBase is a URI-style path, so the "file:\" prefix is stripped to leave a plain
-            // file path FileStream can open.
-            filePath = filePath.Replace(@"file:\", "");
+            // CodeBase is a URI-style path, so the "file:\" prefix ("file:" under Mono) is stripped
+            // to leave a plain file path FileStream can open.
+            filePath = filePath.Replace(@"file:\", "").Replace("file:", "");
             XmlSerializer ser = new XmlSerializer(typeof(ConfigInfo));
             Stream reader = new FileStream(filePath, FileMode.Open);          
             return (ConfigInfo)ser.Deserialize(reader);

@@ -137,10 +137,10 @@ namespace DopravaBaliky
                                 typ.ID = (int)dt.Select("VPrDatUzavreno is null").First()["TypID"];
                                 typ.IDS = dt.Select("VPrDatUzavreno is null").First()["RefVPrTypBaliku"].ToString();
                                 typ.SQLWhere = dt.Select("VPrDatUzavreno is null").First()["SQLWhere"].ToString();
-                                // Convert.ToBoolean turns a DBNull Signature into false, so a type
-                                // with no filter row reads as "no signature". The string fields
-                                // come through ToString as empty strings.
-                                typ.Signature = Convert.ToBoolean(dt.Select("VPrDatUzavreno is null").First()["Signature"]);
+                                // A DBNull Signature reads as false, so a type with no filter row
+                                // reads as "no signature". The string fields come through ToString
+                                // as empty strings.
+                                typ.Signature = dt.Select("VPrDatUzavreno is null").First()["Signature"] != DBNull.Value && Convert.ToBoolean(dt.Select("VPrDatUzavreno is null").First()["Signature"]);
                                 typ.SQLPackNumber = dt.Select("VPrDatUzavreno is null").First()["SQLPackNumber"].ToString();
                             }
 

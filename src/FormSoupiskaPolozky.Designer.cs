@@ -128,6 +128,7 @@ namespace DopravaBaliky
             this.buttonLoad.Size = new System.Drawing.Size(77, 32);
             this.buttonLoad.TabIndex = 16;
             this.buttonLoad.Text = "Načíst";
+            this.buttonLoad.Click += new System.EventHandler(this.buttonLoad_Click);
             // 
             // buttonClose
             // 

@@ -149,7 +149,7 @@ namespace DopravaBaliky
                                 {
                                     delete((int)dt1.Rows[0]["polID"]);
                                     loadDataToGridView();
-                                    ok("Balík č. " + dt1.Rows[0]["Cislo"].ToString() + " byl odebrán ze soupisky.");
+                                    ok("Balík č. " + dt.Rows[0]["VprPackNumber"].ToString() + " byl odebrán ze soupisky.");
                                     textBoxBalik.Focus();
                                     textBoxBalik.Text = string.Empty;
                                     return;
@@ -265,6 +265,11 @@ namespace DopravaBaliky
         private void end()
         {
             this.Close();
+        }
+
+        private void buttonLoad_Click(object sender, EventArgs e)
+        {
+            insert();
         }
 
         private void buttonBack_Click(object sender, EventArgs e)

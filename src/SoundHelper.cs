@@ -31,16 +31,16 @@ namespace DopravaBaliky
 
         public SoundHelper()
         {
-            // CodeBase is a file URI; removing the file: prefix leaves a path SoundPlayer can
-            // open.
+            // CodeBase is a file URI; removing the file:\ prefix (file: under Mono) leaves a path
+            // SoundPlayer can open.
             string spath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase), @"sounds\error1.wav");
-            spath = spath.Replace("file:\\", "");
+            spath = spath.Replace("file:\\", "").Replace("file:", "");
             ERROR1_PATH = spath;
 
             Err1Player = new SoundPlayer(ERROR1_PATH);
             
             spath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase), @"sounds\error2.wav");
-            spath = spath.Replace("file:\\", "");
+            spath = spath.Replace("file:\\", "").Replace("file:", "");
             ERROR2_PATH = spath;
 
             Err2Player = new SoundPlayer(ERROR2_PATH);
@@ -59,7 +59,7 @@ namespace DopravaBaliky
 
         public void PlayStorno()
         {
-            Err1Player.Play();
+            Err2Player.Play();
         }
     }
 }
