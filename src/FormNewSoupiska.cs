@@ -62,12 +62,12 @@ namespace DopravaBaliky
             try
             {
                 // The parcel types with their filter row, joined as FormSoupiska joins them.
+                comboBoxTyp.DisplayMember = "IDS";
                 comboBoxTyp.DataSource = SqlHelper.ExecuteQuery(@"SELECT sVPULpol.ID, sVPULpol.IDS, BalikyFilters.SQLWhere, BalikyFilters.Signature, BalikyFilters.SQLPackNumber
                                                         FROM sVPULpol WITH(NOLOCK)
                                                         INNER JOIN sVPUL WITH(NOLOCK) ON sVPULpol.RefAg = sVPUL.ID
                                                         LEFT JOIN CYBEREL_Config.dbo.BalikyFilters ON BalikyFilters.IDS collate Czech_CI_AS = sVPULpol.IDS
                                                         WHERE sVPUL.IDS = 'TypBaliku'");
-                comboBoxTyp.DisplayMember = "IDS";
                 comboBoxTyp.SelectedIndex = -1;
             }
             catch (Exception ex)
