@@ -386,9 +386,11 @@ namespace SqlServerStandIn
                 if (argument != given)
                     outputs[parameters[i]] = argument;
                 object value;
-                if (argument.StartsWith("@") && !variables.TryGetValue(argument, out value))
+                if (!argument.StartsWith("@"))
+                    value = Run("SELECT " + argument, bound).Rows[0][0];
+                else if (!variables.TryGetValue(argument, out value))
                     throw new Exception("Must declare the scalar variable \"" + argument + "\".");
-                bound[parameters[i]] = argument.StartsWith("@") ? variables[argument] : Run("SELECT " + argument, bound).Rows[0][0];
+                bound[parameters[i]] = value;
             }
 
             Result last = null;
