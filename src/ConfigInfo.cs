@@ -130,8 +130,8 @@ namespace DopravaBaliky
             // to leave a plain file path FileStream can open.
             filePath = filePath.Replace(@"file:\", "").Replace("file:", "");
             XmlSerializer ser = new XmlSerializer(typeof(ConfigInfo));
-            Stream reader = new FileStream(filePath, FileMode.Open);          
-            return (ConfigInfo)ser.Deserialize(reader);
+            using (Stream reader = new FileStream(filePath, FileMode.Open))
+                return (ConfigInfo)ser.Deserialize(reader);
         }
     
         public static ConfigInfo GetInstance()
@@ -140,24 +140,34 @@ namespace DopravaBaliky
             // file or the table.
             if (_configInfo == null)
             {
-                _configInfo = new ConfigInfo();
-                //inic config info
-                _configInfo = Load();
-                // Default database name, kept unless a setting named by DatabaseVariable overrides
-                // it.
-                _configInfo.Database = "CYBEREL_Config";
+                // Set before the settings query, as SqlHelper.Connect reads it for the connection;
+                // cleared again when the query fails, so the next call reads the file and table anew.
+                try
+                {
+                    _configInfo = new ConfigInfo();
+                    //inic config info
+                    _configInfo = Load();
+                    // Default database name, kept unless a setting named by DatabaseVariable overrides
+                    // it.
+                    _configInfo.Database = "CYBEREL_Config";
 
-                // The leading item (ID -1, null Name and Value) is a separate object, and the
-                // shown class defines no equality, so Union keeps every row from the table.
-                _configInfo.DBSettings = new[] { new DBConfigItem() }
-                .Union(SqlHelper.ExecuteQuery(@"SELECT ID, Name, Value
+                    // The leading item (ID -1, null Name and Value) is a separate object, and the
+                    // shown class defines no equality, so Union keeps every row from the table.
+                    _configInfo.DBSettings = new[] { new DBConfigItem() }
+                    .Union(SqlHelper.ExecuteQuery(@"SELECT ID, Name, Value
                                                                                             FROM CYBEREL_Config.dbo.BalikySettings").AsEnumerable().Select(x => new DBConfigItem(x)))
-                .ToList();
-                // Name match is exact and case-sensitive; with duplicate names the first item
-                // wins.
-                if (_configInfo.DBSettings.Any(p => p.Name == _configInfo.DatabaseVariable))
-                { 
-                    _configInfo.Database = _configInfo.DBSettings.First(p => p.Name == _configInfo.DatabaseVariable).Value;
+                    .ToList();
+                    // Name match is exact and case-sensitive; with duplicate names the first item
+                    // wins.
+                    if (_configInfo.DBSettings.Any(p => p.Name == _configInfo.DatabaseVariable))
+                    { 
+                        _configInfo.Database = _configInfo.DBSettings.First(p => p.Name == _configInfo.DatabaseVariable).Value;
+                    }
+                }
+                catch
+                {
+                    _configInfo = null;
+                    throw;
                 }
                
             }

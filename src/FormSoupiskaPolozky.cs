@@ -264,6 +264,8 @@ namespace DopravaBaliky
 
         private void end()
         {
+            // Every way out of the list comes here; the blink timer would tick on after Close.
+            _timer.Dispose();
             this.Close();
         }
 

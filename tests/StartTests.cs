@@ -1,4 +1,5 @@
 using System.Data.SqlClient;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -14,6 +15,11 @@ namespace DopravaBaliky.Tests
         [Fact]
         public void StartReadsSettingsAndOpensLoginOnlyWhileWorkersListExists()
         {
+            // A start whose settings query fails reads the settings again at the next start.
+            Db.Reset();
+            Db.Query("DROP TABLE CYBEREL_Config.dbo.BalikySettings");
+            typeof(ConfigInfo).GetField("_configInfo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Ui.Drive(RunMain, Ui.Answer("BalikySettings"));
             Db.Reset();
             Ui.Drive(RunMain, Ui.Press<FormLogin>("buttonEnd"));
             Assert.Equal("ERP", ConfigInfo.GetInstance().Database);
