@@ -48,14 +48,14 @@ namespace DopravaBaliky
 
             // The form has KeyPreview set, so Enter and Escape reach this handler even while the
             // text box has focus.
-            KeyDown += LoadReceipt_KeyDown;
+            KeyDown += FormSoupiska_KeyDown;
         }
 
         #endregion
 
         #region Methods
 
-        private void LoadReceipt_KeyDown(object sender, KeyEventArgs e)
+        private void FormSoupiska_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Enter)
                 load();
@@ -63,7 +63,7 @@ namespace DopravaBaliky
                 end();
         }
 
-        private void FormPaleta_Load(object sender, EventArgs e)
+        private void FormSoupiska_Load(object sender, EventArgs e)
         {
             FormsHelpers.SetFullScreen(this);
             textBoxCislo.Focus();
@@ -297,7 +297,7 @@ namespace DopravaBaliky
             this.KeyPreview = true;
             this.Name = "FormSoupiska";
             this.Text = "DopravaBaliky";
-            this.Load += new System.EventHandler(this.FormPaleta_Load);
+            this.Load += new System.EventHandler(this.FormSoupiska_Load);
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

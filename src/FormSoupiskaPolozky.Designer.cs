@@ -179,7 +179,7 @@ namespace DopravaBaliky
             this.KeyPreview = true;
             this.Name = "FormSoupiskaPolozky";
             this.Text = "FormPaletaPolozky";
-            this.Load += new System.EventHandler(this.FormPaletaPolozky_Load);
+            this.Load += new System.EventHandler(this.FormSoupiskaPolozky_Load);
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
 

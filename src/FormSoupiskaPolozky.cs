@@ -55,7 +55,7 @@ namespace DopravaBaliky
 
             // KeyPreview is set on the form, so Enter and Escape reach this handler whichever
             // control has focus.
-            this.KeyDown += new KeyEventHandler(LoadReceipt_KeyDown);
+            this.KeyDown += new KeyEventHandler(FormSoupiskaPolozky_KeyDown);
             _timer.Interval = 500;
             _timer.Enabled = false;
             _timer.Tick += new EventHandler(_timer_Tick);
@@ -65,7 +65,7 @@ namespace DopravaBaliky
             checkBoxUnlock.Checked = false;
         }
         
-        void LoadReceipt_KeyDown(object sender, KeyEventArgs e)
+        void FormSoupiskaPolozky_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Enter)
             {
@@ -280,7 +280,7 @@ namespace DopravaBaliky
                 end();
         }
 
-        private void FormPaletaPolozky_Load(object sender, EventArgs e)
+        private void FormSoupiskaPolozky_Load(object sender, EventArgs e)
         {
             // Runs before the first load, so the column widths computed from the grid width use
             // the full-screen size.
