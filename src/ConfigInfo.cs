@@ -144,7 +144,6 @@ namespace DopravaBaliky
                 // cleared again when the query fails, so the next call reads the file and table anew.
                 try
                 {
-                    _configInfo = new ConfigInfo();
                     //inic config info
                     _configInfo = Load();
                     // Default database name, kept unless a setting named by DatabaseVariable overrides

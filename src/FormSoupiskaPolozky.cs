@@ -94,7 +94,6 @@ namespace DopravaBaliky
             try
             {
                 DateTime startTime = DateTime.Now;
-                int tt = Environment.TickCount;
                 // A new scan clears any blinking left from the previous error.
                 StopPanelBlink();
 
@@ -192,7 +191,6 @@ namespace DopravaBaliky
                         );
                         
                         DateTime stopTime = DateTime.Now;
-                        stopTime.AddMilliseconds(Environment.TickCount - tt);
 
                         if (dt2 != null && dt2.Rows.Count > 0)
                         {
