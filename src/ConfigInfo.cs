@@ -150,8 +150,8 @@ namespace DopravaBaliky
                     // it.
                     _configInfo.Database = "CYBEREL_Config";
 
-                    // The leading item (ID -1, null Name and Value) is a separate object, and the
-                    // shown class defines no equality, so Union keeps every row from the table.
+                    // The leading item (ID -1, null Name and Value) is a separate object, and
+                    // DBConfigItem defines no equality, so Union keeps every row from the table.
                     _configInfo.DBSettings = new[] { new DBConfigItem() }
                     .Union(SqlHelper.ExecuteQuery(@"SELECT ID, Name, Value
                                                                                             FROM CYBEREL_Config.dbo.BalikySettings").AsEnumerable().Select(x => new DBConfigItem(x)))
